@@ -1,0 +1,25 @@
+namespace SidexisSlidaConfiguration {
+    using System;
+    using System.Reflection;
+    using NetNGOptMan;
+    using SidexisSlidaConfiguration.Exceptions;
+    using log4net;
+
+    public class OptManHelper {
+        private static readonly ILog _logger = LogManager.GetLogger
+            (MethodBase.GetCurrentMethod().DeclaringType);
+
+        public static IOptionsManager GetOptMan() {
+            try {
+                System.Type type = System.Type.GetTypeFromProgID("SIDEXISNG.OptionsManager");
+                if (type == null) {
+                    return null;
+                }
+                return (NetNGOptMan.IOptionsManager) System.Activator.CreateInstance(type);
+            } catch (Exception e) {
+                _logger.Error(e.Message);
+                throw new CustomizedException(e.Message, (int)ErrorCode.ErrorNotReady);
+            }
+        }
+    }
+}
