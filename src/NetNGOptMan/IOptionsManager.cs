@@ -3,7 +3,7 @@ namespace NetNGOptMan {
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [Guid("FC3E676D-0835-4821-AEE9-B29DDA0C127D"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeIdentifier, ComImport]
+    [Guid("FC3E676D-0835-4821-AEE9-B29DDA0C127D"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), ComImport]
     public interface IOptionsManager {
         [DispId(1)]
         [return: MarshalAs(UnmanagedType.BStr)]

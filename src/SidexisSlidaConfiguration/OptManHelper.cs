@@ -11,7 +11,8 @@ namespace SidexisSlidaConfiguration {
 
         public static IOptionsManager GetOptMan() {
             try {
-                System.Type type = System.Type.GetTypeFromProgID("SIDEXISNG.OptionsManager");
+                string typeName = Environment.GetEnvironmentVariable("SIDEXIS_OPTIONSMANAGER");
+                System.Type type = typeName != null ? System.Type.GetType(typeName, true) : System.Type.GetTypeFromProgID("SIDEXISNG.OptionsManager");
                 if (type == null) {
                     return null;
                 }
