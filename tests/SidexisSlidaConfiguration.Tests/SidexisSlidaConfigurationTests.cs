@@ -2,18 +2,19 @@
 
 namespace SidexisSlidaConfiguration.Tests {
     using System;
+    using System.Diagnostics;
     using System.IO;
     using NetNGOptMan;
     using SIDEXISNG;
     using SidexisSlidaConfiguration.Exceptions;
     using Xunit;
 
-    public class SlidaConfigurationCreatorTests : IDisposable {
+    public class SidexisSlidaConfigurationTests : IDisposable {
         private readonly string _previousDirectory = Environment.CurrentDirectory;
         private readonly string _workingDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
         private readonly OptionsManager _optMan = new OptionsManager();
 
-        public SlidaConfigurationCreatorTests() {
+        public SidexisSlidaConfigurationTests() {
             Directory.CreateDirectory(_workingDirectory);
             Environment.CurrentDirectory = _workingDirectory;
             Environment.SetEnvironmentVariable("SIDEXIS_OPTIONSMANAGER", typeof(OptionsManager).AssemblyQualifiedName);
@@ -25,8 +26,12 @@ namespace SidexisSlidaConfiguration.Tests {
             Directory.Delete(_workingDirectory, true);
         }
 
-        private static void Sync(string elements) {
+        private static void WriteConfiguration(string elements) {
             File.WriteAllText("SidexisSlidaConfiguration.xml", "<SlidaConfiguration>" + elements + "</SlidaConfiguration>");
+        }
+
+        private static void Sync(string elements) {
+            WriteConfiguration(elements);
             new SlidaConfigurationCreator().SyncSlidaConfiguration("SidexisSlidaConfiguration.xml");
         }
 
@@ -109,6 +114,21 @@ namespace SidexisSlidaConfiguration.Tests {
             Environment.SetEnvironmentVariable("SIDEXIS_OPTIONSMANAGER", null);
             var e = Assert.Throws<CustomizedException>(() => Sync(""));
             Assert.Equal(21, e.ErrorCode);
+        }
+
+        [Fact]
+        public void RunOfTheProgramLogsToAFileInLocalApplicationData() {
+            WriteConfiguration(Partners(Partner("Praxis", "praxis.sld")));
+            var startInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SidexisSlidaConfiguration.exe") + "\"");
+            startInfo.UseShellExecute = false;
+            startInfo.WorkingDirectory = _workingDirectory;
+            startInfo.EnvironmentVariables["XDG_DATA_HOME"] = _workingDirectory;
+            using (Process process = Process.Start(startInfo)) {
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
+            string log = File.ReadAllText(Path.Combine(_workingDirectory, "SidexisSlidaConfiguration", "SidexisSlidaConfiguration.log"));
+            Assert.Contains("Creating partner Praxis, mailbox praxis.sld", log);
         }
 
         public class RefusingOptionsManager : OptionsManager, IOptionsManager {
