@@ -1,6 +1,8 @@
 namespace SidexisSlidaConfiguration {
+    using System;
     using System.IO;
     using System.Xml.Serialization;
+    using SidexisSlidaConfiguration.Exceptions;
     using SidexisSlidaConfiguration.Serialized;
     using log4net;
 
@@ -12,6 +14,10 @@ namespace SidexisSlidaConfiguration {
         }
 
         private static void CreateOrUpdateSlidaConfigurationInSifileDbIni(string xmlFileName) {
+            string xsdFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SidexisSlidaConfiguration.xsd");
+            if (!SlidaConfigurationValidator.IsValidXml(xmlFileName, xsdFilePath)) {
+                throw new ConfigValidationFailedException(string.Format("{0} does not match its schema", xmlFileName), (int) ErrorCode.ErrorInvalidData);
+            }
             SlidaConfiguration configuration = DeserializeFromXml(xmlFileName);
             var mailboxCreator = new MailboxCreator();
             mailboxCreator.CreateNewOrUpdatePartner(configuration);

@@ -117,6 +117,13 @@ namespace SidexisSlidaConfiguration.Tests {
         }
 
         [Fact]
+        public void XmlThatBreaksTheSchemaIsRefusedBeforeAnythingIsWritten() {
+            var e = Assert.Throws<ConfigValidationFailedException>(() => Sync(Partners("<CommunicationPartner><MailboxFilename>praxis.sld</MailboxFilename></CommunicationPartner>")));
+            Assert.Equal(13, e.ErrorCode);
+            Assert.False(File.Exists("sifiledb.ini"));
+        }
+
+        [Fact]
         public void RunOfTheProgramLogsToAFileInLocalApplicationData() {
             WriteConfiguration(Partners(Partner("Praxis", "praxis.sld")));
             var startInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SidexisSlidaConfiguration.exe") + "\"");
