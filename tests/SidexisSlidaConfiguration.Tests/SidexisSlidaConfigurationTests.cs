@@ -68,6 +68,7 @@ namespace SidexisSlidaConfiguration.Tests {
             Assert.Equal("Labor", Get("sifiledb.ini/OfficeManagement/OffManName2"));
             Assert.Equal("1", Get("sifiledb.ini/Praxis/MakesMoney"));
             Assert.Equal("0", Get("sifiledb.ini/Labor/MakesMoney"));
+            Assert.Null(Get("sifiledb.ini/Location/Net"));
 
             Sync(Partners(Partner("Praxis", "praxis2.sld")));
             Assert.Equal("praxis2.sld", Get("sifiledb.ini/ToStation1/File"));
