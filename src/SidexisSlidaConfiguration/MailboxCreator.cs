@@ -13,7 +13,7 @@ namespace SidexisSlidaConfiguration {
             _optMan = OptManHelper.GetOptMan();
         }
 
-        public void CreateNewOrUpdatePartner(SlidaConfiguration slidaConfiguration) {
+        public void CreateNewOrUpdateMailbox(SlidaConfiguration slidaConfiguration) {
             var slidaInputMailbox = slidaConfiguration.InMailbox;
             if (slidaInputMailbox == null) {
                 return;

@@ -20,7 +20,7 @@ namespace SidexisSlidaConfiguration {
             }
             SlidaConfiguration configuration = DeserializeFromXml(xmlFileName);
             var mailboxCreator = new MailboxCreator();
-            mailboxCreator.CreateNewOrUpdatePartner(configuration);
+            mailboxCreator.CreateNewOrUpdateMailbox(configuration);
             var partnerCreator = new CommunicationPartnerCreator();
             partnerCreator.CreateNewOrUpdatePartners(configuration);
         }
