@@ -173,7 +173,6 @@ namespace SidexisSlidaConfiguration {
                 var xmlDocument = new XmlDocument();
                 xmlDocument.XmlResolver = null;
                 xmlDocument.LoadXml(sidexisInfo);
-                var root = xmlDocument.DocumentElement;
                 var node = xmlDocument.SelectSingleNode("SIDEXISINFO/@version");
                 if (node == null)
                     return false;
