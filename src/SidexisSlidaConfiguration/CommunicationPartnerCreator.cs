@@ -93,14 +93,14 @@ namespace SidexisSlidaConfiguration {
         }
 
         private bool CreateEntryInOfficeManagement(int latestNumber, string partnerName) {
-            var validationIndex = "sifiledb.ini/OfficeManagement/OffManName";
+            var optionPath = "sifiledb.ini/OfficeManagement/OffManName";
             if (latestNumber < 1) {
                 return false;
             }
             if (latestNumber > 1) {
-                validationIndex += latestNumber;
+                optionPath += latestNumber;
             }
-            return _optMan.SetOption(validationIndex, partnerName) == 0;
+            return _optMan.SetOption(optionPath, partnerName) == 0;
         }
 
         private void CreateOrUpdatePartnerSection(CommunicationPartner communicationPartner) {
