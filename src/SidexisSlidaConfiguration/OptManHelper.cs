@@ -12,11 +12,11 @@ namespace SidexisSlidaConfiguration {
         public static IOptionsManager GetOptMan() {
             try {
                 string typeName = Environment.GetEnvironmentVariable("SIDEXIS_OPTIONSMANAGER");
-                System.Type type = typeName != null ? System.Type.GetType(typeName, true) : System.Type.GetTypeFromProgID("SIDEXISNG.OptionsManager");
+                Type type = typeName != null ? Type.GetType(typeName, true) : Type.GetTypeFromProgID("SIDEXISNG.OptionsManager");
                 if (type == null) {
                     return null;
                 }
-                return (NetNGOptMan.IOptionsManager) System.Activator.CreateInstance(type);
+                return (IOptionsManager) Activator.CreateInstance(type);
             } catch (Exception e) {
                 _logger.Error(e.Message);
                 throw new CustomizedException(e.Message, (int)ErrorCode.ErrorNotReady);
